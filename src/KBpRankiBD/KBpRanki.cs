@@ -20,7 +20,7 @@ namespace KBpRankiBD
         private string g_valueA = null;
         private string g_valueB = null;
 
-        #region M鴱odo que se llama cuando se mata una sesi鏮
+        #region Método que se llama cuando se mata una sesión
         private void InicializaServer()
         {
             this.Set_Appserver(g_valueA, g_valueB);
@@ -282,7 +282,7 @@ namespace KBpRankiBD
         }
         #endregion
 
-        #region Nuevos M徼odos No se Encuentran en el IAppServer
+        #region Nuevos Métodos No se Encuentran en el IAppServer
 
         /// <summary>
         /// Metodo que autentica un usuario
