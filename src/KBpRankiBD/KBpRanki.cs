@@ -41,10 +41,9 @@ namespace KBpRankiBD
         #region Midas
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object obj;
             try
             {
-                obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (obj == null)
                 {
                     return DBNull.Value;
@@ -58,22 +57,22 @@ namespace KBpRankiBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object obj1 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj1 == null)
+                object obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj == null)
                 {
                     return DBNull.Value;
                 }
-                return obj1;
+                return obj;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj2 == null)
+                object obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj == null)
                 {
                     return DBNull.Value;
                 }
-                return obj2;
+                return obj;
             }
             catch (Exception e)
             {
@@ -103,8 +102,7 @@ namespace KBpRankiBD
             }
             try
             {
-                object obj;
-                obj = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
+                object obj = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
                 Params = "";
                 return obj;
             }
@@ -115,16 +113,16 @@ namespace KBpRankiBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object obj1 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
+                object obj = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
                 Params = "";
-                return obj1;
+                return obj;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
+                object obj = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
                 Params = "";
-                return obj2;
+                return obj;
             }
             catch (Exception e)
             {
@@ -296,9 +294,8 @@ namespace KBpRankiBD
             try
             {
                 g_data_in = p_data_in;
-                var p_data_in1 = (object[])p_data_in;
                 object[] tempOut;
-                var result = this.com.ProgramLogin(p_data_in1, out tempOut, out p_txtError);
+                var result = this.com.ProgramLogin((object[])p_data_in, out tempOut, out p_txtError);
                 p_data_out = tempOut;
                 return result;
             }
@@ -422,9 +419,8 @@ namespace KBpRankiBD
         {
             try
             {
-                var pArrPrograma1 = (object[])pArrPrograma;
                 object[] tempOut;
-                this.com.BuscarPathProgramaArreglo(pArrPrograma1, pStParams, pStTipUsua, pStCodUsua, out tempOut);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out tempOut);
                 pDataOUT = tempOut;
             }
             catch (FaultException e)
@@ -449,9 +445,7 @@ namespace KBpRankiBD
         {
             try
             {
-                var pDataIN1 = (object[])pDataIN;
-                var result = this.com.GenerarRMT(pDataIN1);
-                return result;
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -475,8 +469,7 @@ namespace KBpRankiBD
         {
             try
             {
-                var convert = (object[])pDataIN;
-                this.com.AsignaEmpresa(convert);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -500,10 +493,9 @@ namespace KBpRankiBD
         {
             try
             {
-                var pDataIN1 = (object[])pDataIN;
-                object[] pDataOUT1;
-                var result = this.com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
-                pDataOUT = pDataOUT1;
+                object[] tempOut;
+                var result = this.com.EjecutarSQL((object[])pDataIN, out tempOut, out pStError);
+                pDataOUT = tempOut;
                 return result;
             }
             catch (FaultException e)
@@ -513,19 +505,17 @@ namespace KBpRankiBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var pDataIN1 = (object[])pDataIN;
-                object[] pDataOUT1;
-                var result = this.com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
-                pDataOUT = pDataOUT1;
+                object[] tempOut;
+                var result = this.com.EjecutarSQL((object[])pDataIN, out tempOut, out pStError);
+                pDataOUT = tempOut;
                 return result;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                var pDataIN1 = (object[])pDataIN;
-                object[] pDataOUT1;
-                var result = this.com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
-                pDataOUT = pDataOUT1;
+                object[] tempOut;
+                var result = this.com.EjecutarSQL((object[])pDataIN, out tempOut, out pStError);
+                pDataOUT = tempOut;
                 return result;
             }
             catch (Exception e)
